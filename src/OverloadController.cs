@@ -1,0 +1,14 @@
+using Spine.Unity;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Carries no behaviour of its own.
+/// </summary>
+public class OverloadController : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+    }
+}
