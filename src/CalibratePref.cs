@@ -4,10 +4,9 @@ public static class CalibratePref
 {
     private static string CalibrateKey = "Calibrate";
     /// <summary>
-    /// Starts at 0.1, not NaN, so the getter never reads the stored pref; the saved value is only
-    /// written.
+    /// Starts at NaN, so the first read loads the stored pref.
     /// </summary>
-    private static float _Calibrate = 0.1f;
+    private static float _Calibrate = float.NaN;
 
     public static float Calibrate
     {

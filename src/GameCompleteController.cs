@@ -74,7 +74,7 @@ public class GameCompleteController : MonoBehaviour
             imgDiamond.sprite = spRedDimamond;
         }
         ScoreText.text = FuncScore.ScoreToString(0);
-        Score = Mathf.RoundToInt(GameplayController.i.ScoreCount.Score);
+        Score = Mathf.RoundToInt((float) GameplayController.i.ScoreCount.Score);
         // The score counts up from 0 over 1.2 s when ScoreCount is called by the popup, not here.
         CountScore = () => TweenAction.addTweenAction(gameObject, value => ScoreText.text = FuncScore.ScoreToString(Mathf.RoundToInt(value)), new Vector2(0, Score), 1.2f);
         DanceTree.Song.SongRank OriginRank = GetRankFromScore(Score);

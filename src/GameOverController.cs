@@ -43,7 +43,7 @@ public class GameOverController : MonoBehaviour
         // Rounded once here so the stored best, the rank and the counting tween all use the same
         // integer.
         int Score = Mathf.RoundToInt((float) GameplayController.i.ScoreCount.Score);
-        int rank = GameCompleteController.GetRankFromScore(Score);
+        int rank = (int) GameCompleteController.GetRankFromScore(Score);
 
         AlbumIcon.sprite = SongList.danceTree.Albums[SelectSongController.AlbumID].GetLockIcon();
         ScoreText.text = FuncScore.ScoreToString(0);
@@ -61,9 +61,9 @@ public class GameOverController : MonoBehaviour
 
         if (!GameplayController.playingInfo.Trial)
         {
-            // The threshold is always the Easy best, even when Hard is the current mode. An equal
-            // score also overwrites, so ties refresh the stored counts.
-            if (Score >= playingSong.EasyScorePreference.value)
+            // The threshold is the current mode's best. An equal score also overwrites, so ties
+            // refresh the stored counts.
+            if (Score >= (ModePref.mode == ModePref.Mode.Easy ? playingSong.EasyScorePreference.value : playingSong.HardScorePreference.value))
             {
                 if (ModePref.mode == ModePref.Mode.Easy)
                 {

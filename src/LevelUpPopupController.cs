@@ -1,0 +1,27 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public class LevelUpPopupController : MonoBehaviour
+{
+    private static string ShownLevelKey = "ShownLevel";
+
+    public Text LevelText;
+
+    /// <summary>
+    /// When the EXP has reached a level above the last one shown, records it and shows the popup
+    /// under parent; else returns null.
+    /// </summary>
+    public static LevelUpPopupController ShowPopup(Transform parent)
+    {
+        int level = UserLevelList.Level(UserLevelList.EXP.value);
+        if (level <= PlayerPrefs.GetInt(ShownLevelKey, 1))
+        {
+            return null;
+        }
+        PlayerPrefs.SetInt(ShownLevelKey, level);
+        PlayerPrefs.Save();
+        var popup = Popup.ShowPrefab<LevelUpPopupController>("Level Up Popup", parent);
+        popup.LevelText.text = level.ToString();
+        return popup;
+    }
+}

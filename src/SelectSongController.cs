@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class SelectSongController : MonoBehaviour
+{
+    public static int AlbumID;
+}

@@ -1,0 +1,7 @@
+public class ShopCoinItemList
+{
+    public class Item
+    {
+        public float Price;
+    }
+}
