@@ -39,6 +39,7 @@ public static class Scenes
     static T Prefab<T>(string path) where T : Component
     {
         var prefab = Resources.Register(path, new GameObject(path));
+        Fill(prefab.AddComponent<Popup>());
         return Fill(prefab.AddComponent<T>());
     }
 
