@@ -82,7 +82,7 @@ public static class Program
         }
     }
 
-    static void Tutorial(float offset)
+    public static void Tutorial(float offset)
     {
         Scenes.Boot();
         SceneManager.LoadScene("Tutorial");
