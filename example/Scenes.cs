@@ -50,7 +50,7 @@ public static class Scenes
         var go = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
         go.SetActive(active);
         go.transform.SetParent(parent.transform, false);
-        return Fill(go.AddComponent<T>());
+        return go.transform is T transform ? transform : Fill(go.AddComponent<T>());
     }
 
     static T Fill<T>(T component) where T : Component
