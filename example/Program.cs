@@ -13,7 +13,7 @@ public static class Program
     {
         string mode = args.Length > 0 ? args[0] : "gameplay";
         float offset = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) / 1000 : 0;
-        PlayerPrefs.FilePath = System.IO.Path.GetTempFileName();
+        // Each run plays as a new player.
         PlayerPrefs.DeleteAll();
         if (mode == "tutorial") Tutorial(offset);
         else Gameplay(offset);

@@ -6,7 +6,7 @@ using System.Text;
 /// </summary>
 public static class EncryptString
 {
-    private static byte[] Key = Encoding.UTF8.GetBytes("beattiles");
+    private static byte[] Key = Encoding.UTF8.GetBytes("coin pref");
 
     public static string Encrypt(string text)
     {

@@ -54,7 +54,10 @@ public class AfterPlayTests
         ModePref.mode = ModePref.Mode.Hard;
         World.FreeSong.EasyScorePreference.value = 900000;
         var gameplay = FailedPlay(stopAt: 4);
-        gameplay.SaveMe.No();
+        // The continue offer times out after 3 s.
+        Frames.RunFor(2.9f);
+        Assert.False(gameplay.GameOverUI.gameObject.activeSelf);
+        Frames.RunFor(0.2f);
         var screen = gameplay.GameOverUI;
         Assert.True(screen.gameObject.activeSelf);
         int score = Mathf.RoundToInt((float)gameplay.ScoreCount.Score);

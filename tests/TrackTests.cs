@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 using ScoreType = ScoreCountController.ScoreType;
@@ -111,8 +111,9 @@ public class TrackTests
         CalibratePref.Calibrate = -1;
         Assert.Equal(0f, CalibratePref.Calibrate);
         CalibratePref.Calibrate = 0.12345f;
-        typeof(CalibratePref).GetField("_Calibrate", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, float.NaN);
-        Assert.Equal(0.123f, CalibratePref.Calibrate);
+        // A new run of the game's code reads the saved value back.
+        var newRun = new AssemblyLoadContext("new run", true).LoadFromAssemblyPath(typeof(CalibratePref).Assembly.Location);
+        Assert.Equal(0.123f, newRun.GetType("CalibratePref").GetProperty("Calibrate").GetValue(null));
 
         var gameplay = World.Gameplay();
         var track = gameplay.Track;
