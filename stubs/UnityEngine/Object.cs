@@ -207,7 +207,7 @@ namespace UnityEngine
             SceneManagement.SceneManager.ApplyPending();
             Time.Advance(deltaTime);
             var now = Engine.behaviours.ToList();
-            foreach (var mb in now.Where(b => b.isActiveAndEnabled && !b.started))
+            foreach (var mb in now)
             {
                 if (!mb.isActiveAndEnabled || mb.started) continue;
                 mb.started = true;
