@@ -27,7 +27,7 @@ public static class Scenes
         Prefab<LevelUpPopupController>("Level Up Popup");
         Prefab<NotEnoughKeyPopupController>("Not Enough Key Popup");
         Prefab<NotEnoughCoinPopupController>("Not Enough Coin Popup");
-        Prefab<GameplayLoadingController>("Gameplay Loading");
+        Prefab<GameplayLoadingController>("Gameplay Loading", popup: false);
         SceneManager.sceneLoaded += (scene, mode) =>
         {
             if (scene.name == "Gameplay") Gameplay();
@@ -36,10 +36,10 @@ public static class Scenes
         Frames.Run();
     }
 
-    static T Prefab<T>(string path) where T : Component
+    static T Prefab<T>(string path, bool popup = true) where T : Component
     {
         var prefab = Resources.Register(path, new GameObject(path));
-        Fill(prefab.AddComponent<Popup>());
+        if (popup) Fill(prefab.AddComponent<Popup>());
         return Fill(prefab.AddComponent<T>());
     }
 
@@ -47,9 +47,8 @@ public static class Scenes
     /// filled with their own objects and its arrays empty, as a scene's serialized data has them.</summary>
     public static T Add<T>(Component parent, string name = null, bool active = true) where T : Component
     {
-        var go = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
+        var go = Child(parent, name ?? typeof(T).Name);
         go.SetActive(active);
-        go.transform.SetParent(parent.transform, false);
         return go.transform is T transform ? transform : Fill(go.AddComponent<T>());
     }
 
@@ -63,24 +62,20 @@ public static class Scenes
                 if (field.FieldType.IsArray) field.SetValue(component, Array.CreateInstance(field.FieldType.GetElementType(), 0));
                 else if (field.FieldType == typeof(Animator) || field.FieldType == typeof(Popup))
                     field.SetValue(component, Fill(component.GetComponentsInChildren<Component>(true).FirstOrDefault(c => c.gameObject == component.gameObject && field.FieldType.IsInstanceOfType(c)) ?? component.gameObject.AddComponent(field.FieldType)));
-                else if (ChildViews.Contains(field.FieldType)) field.SetValue(component, AddView(component, field.Name, field.FieldType));
-                else if (field.FieldType == typeof(GameObject)) field.SetValue(component, Add<Transform>(component, field.Name).gameObject);
-                else if (field.FieldType == typeof(RectTransform)) field.SetValue(component, new GameObject(field.Name, typeof(RectTransform)).transform.Under(component));
+                else if (ChildViews.Contains(field.FieldType)) field.SetValue(component, Child(component, field.Name).AddComponent(field.FieldType));
+                else if (field.FieldType == typeof(GameObject)) field.SetValue(component, Child(component, field.Name));
+                else if (field.FieldType == typeof(RectTransform)) field.SetValue(component, Child(component, field.Name).transform);
             }
         return component;
     }
 
-    static Component AddView(Component parent, string name, Type type)
+    /// <summary>A new UI object under parent, added before its components so that none wakes while
+    /// the scene is built.</summary>
+    static GameObject Child(Component parent, string name)
     {
         var go = new GameObject(name, typeof(RectTransform));
         go.transform.SetParent(parent.transform, false);
-        return go.AddComponent(type);
-    }
-
-    static Transform Under(this Transform transform, Component parent)
-    {
-        transform.SetParent(parent.transform, false);
-        return transform;
+        return go;
     }
 
     /// <summary>A tile of a track: turn in degrees, jump, free rotations, freeze in beats.</summary>
@@ -215,7 +210,7 @@ public static class Scenes
         tutorial.PerfectCount = Add<PerfectCountViewController>(canvas, "Perfect Count");
         tutorial.SubbeatCount = Add<SubbeatUIViewController>(canvas, "Subbeat");
         tutorial.OverLoadView = Add<OverloadController>(canvas, "Overload", false);
-        tutorial.PopupCanvas = (RectTransform)new GameObject("Popups", typeof(RectTransform)).transform.Under(canvas);
+        tutorial.PopupCanvas = (RectTransform)Child(canvas, "Popups").transform;
         tutorial.HoldGuide = Add<TutorialHoldGuideViewController>(canvas, "Hold Guide");
         tutorial.SkipButton = Add<Transform>(canvas, "Skip");
         tutorial.CongratulationView = Add<TutorialCongratulationViewController>(canvas, "Congratulation", false);
