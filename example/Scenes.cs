@@ -102,6 +102,7 @@ public static class Scenes
         var play = Add<TrackPlayController>(parent, name);
         play.Track = Add<TrackController>(play, "Tiles");
         play.Track.BeatDuration = beat;
+        play.Track.Clockwise = true;
         play.Track.StartAudio.Clip = Resources.Load<AudioClip>("start note");
         foreach (var spec in tiles)
         {
@@ -148,6 +149,8 @@ public static class Scenes
         var canvas = root.AddComponent<Canvas>();
         var gameplay = Add<GameplayController>(canvas, "Gameplay");
         gameplay.Track = Track(canvas, "Track", GameplayTrack);
+        gameplay.RewardDiamond = 3;
+        gameplay.EXP = 10;
         gameplay.ScoreCount = Add<ScoreCountController>(canvas, "Score");
         gameplay.ScoreCount.text = Enumerable.Range(0, 7).Select(i => Add<Text>(gameplay.ScoreCount, "Digit " + i)).ToArray();
         foreach (var digit in gameplay.ScoreCount.text) digit.gameObject.AddComponent<Animator>();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using DanceTree;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -50,6 +51,8 @@ public class GameplayController : MonoBehaviour
         Track.OnFail += () =>
         {
             _DoneGame = true;
+            Track.FireAndIce.FailAnimation.enabled = true;
+            Track.TrackMusicPlayer.Stop(0.5f);
             SaveMe.Show(() =>
             {
                 ScoreCountController.InitScoresValue = ScoreCount.ScoresValue;
@@ -61,13 +64,16 @@ public class GameplayController : MonoBehaviour
             _DoneGame = true;
             EndPlay(true);
         };
+        Track.FireAndIce.isClap = ClapSoundPref.isClapOn();
         Track.Init(seek);
         ScoreCount.Init();
         Track.TrackMusicPlayer.OnMusicDataLoaded.AddListener(() =>
         {
             Track.OnStarted += () =>
             {
-                Track.StartPlay(0);
+                // The music starts as far in as the skipped tiles last, so each tile keeps its
+                // music time.
+                Track.StartPlay(-Track.Track.Tiles.Skip(1).Take(seek).Sum(tile => tile.TileDuration));
                 StartCount.StartCount();
             };
             StartCount.Init(Track);
@@ -85,9 +91,17 @@ public class GameplayController : MonoBehaviour
 
     private void EndPlay(bool completed)
     {
+        if (!playingInfo.Trial)
+        {
+            UserLevelList.EXP.value += Mathf.Max(EXP, 0);
+        }
         if (completed)
         {
             GameCompleteUI.Init();
+        }
+        else if (playingInfo.Trial)
+        {
+            GameOverUI.Init();
         }
         if (playingInfo.Trial)
         {

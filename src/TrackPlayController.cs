@@ -89,6 +89,10 @@ public class TrackPlayController : MonoBehaviour
         {
             Ended = true;
             FireAndIce.enabled = false;
+            if (StartAudioPlayer)
+            {
+                StartAudioPlayer.Stop();
+            }
             OnFail();
         }
     }

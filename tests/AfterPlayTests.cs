@@ -23,9 +23,10 @@ public class AfterPlayTests
         var screen = gameplay.GameCompleteUI;
         Assert.True(screen.gameObject.activeSelf);
         Assert.Equal("S", screen.RankText.text);
-        Assert.Equal("+ 20", screen.RewardDiamondText.text);
-        Assert.Equal(20, CoinPref.getCoin());
-        Assert.Equal(100, UserLevelList.EXP.value);
+        Assert.Equal("+ 23", screen.RewardDiamondText.text);
+        Assert.Equal("+110 EXP", screen.EXPText.text);
+        Assert.Equal(23, CoinPref.getCoin());
+        Assert.Equal(110, UserLevelList.EXP.value);
         Assert.Equal(1000000, World.FreeSong.EasyScorePreference.value);
         Assert.Equal(DanceTree.Song.SongRank.S, World.FreeSong.EasyRank);
         Assert.Equal(0, World.FreeSong.HardScorePreference.value);
@@ -43,9 +44,10 @@ public class AfterPlayTests
 
         gameplay = GameplayController.i;
         World.Play(gameplay);
-        Assert.Equal("+ 0", gameplay.GameCompleteUI.RewardDiamondText.text);
-        Assert.Equal(20, CoinPref.getCoin());
-        Assert.Equal(100, UserLevelList.EXP.value);
+        Assert.Equal("+ 3", gameplay.GameCompleteUI.RewardDiamondText.text);
+        Assert.Equal("+10 EXP", gameplay.GameCompleteUI.EXPText.text);
+        Assert.Equal(26, CoinPref.getCoin());
+        Assert.Equal(120, UserLevelList.EXP.value);
     }
 
     [Fact]
@@ -64,6 +66,7 @@ public class AfterPlayTests
         Assert.InRange(score, 1, 899999);
         Assert.Equal(score, World.FreeSong.HardScorePreference.value);
         Assert.Equal(900000, World.FreeSong.EasyScorePreference.value);
+        Assert.Equal(10, UserLevelList.EXP.value);
 
         Frames.RunFor(1.5f);
         screen.Replay();
@@ -92,7 +95,11 @@ public class AfterPlayTests
         Assert.Equal(4, gameplay.Track.FireAndIce.Tile.Index);
         Assert.Equal(score, gameplay.ScoreCount.Score);
         Assert.Equal(4, gameplay.ScoreCount.Perfect);
+        // Tile 5 is stepped at the music time of an uninterrupted play: 2 s count-in, 2 s of tiles.
+        float musicAtTile5 = 0;
+        gameplay.Track.Track.Tiles[5].Event.OnFootPrint.AddListener(() => musicAtTile5 = gameplay.Track.TrackMusicPlayer.BackgroundAudioSource.time);
         World.Play(gameplay);
+        Assert.InRange(musicAtTile5, 3.95f, 4.05f);
         Assert.True(gameplay.GameCompleteUI.gameObject.activeSelf);
         Assert.Equal(12, gameplay.ScoreCount.Perfect);
     }
@@ -103,10 +110,15 @@ public class AfterPlayTests
         var song = World.PricedSong;
         Assert.Equal(DanceTree.Song.SongStatus.Locked, song.status);
         GameplayController.GameplayCount = 1;
-        var gameplay = FailedPlay(song: song, trial: true);
+        var gameplay = FailedPlay(stopAt: 4, song: song, trial: true);
         gameplay.SaveMe.No();
         Assert.False(gameplay.TrialBuy.gameObject.activeSelf);
         Assert.True(gameplay.GameOverUI.gameObject.activeSelf);
+        gameplay.GameOverUI.ScoreCount();
+        Frames.RunFor(1);
+        Assert.Equal(FuncScore.ScoreToString(Mathf.RoundToInt((float)gameplay.ScoreCount.Score)), gameplay.GameOverUI.ScoreText.text);
+        Assert.NotEqual(FuncScore.ScoreToString(0), gameplay.GameOverUI.ScoreText.text);
+        Assert.Equal(0, UserLevelList.EXP.value);
 
         gameplay = FailedPlay(song: song, trial: true);
         gameplay.SaveMe.No();

@@ -19,6 +19,7 @@ public class TrackTests
     [Fact]
     public void OnTimeTapsScoreAllPerfectAndCompleteTheTrack_NoTapFailsIt()
     {
+        PlayerPrefs.SetInt("Clap", 0);
         var gameplay = World.Gameplay();
         var judged = Judged(gameplay);
         bool completed = false;
@@ -27,6 +28,7 @@ public class TrackTests
         Assert.True(completed);
         Assert.Equal(Enumerable.Repeat(ScoreType.Perfect, 12), judged);
         Assert.Equal("1000000", Program.Digits(gameplay.ScoreCount));
+        Assert.Empty(gameplay.Track.FireAndIce.GetComponentsInChildren<AudioSource>(true).SelectMany(source => source.OneShots));
 
         gameplay = World.Gameplay();
         bool failed = false;
@@ -35,6 +37,14 @@ public class TrackTests
         Assert.True(failed);
         Assert.Equal(0, gameplay.Track.FireAndIce.Tile.Index);
         Assert.True(gameplay.SaveMe.gameObject.activeSelf);
+        // The fail stops the music and the start notes.
+        Assert.True(gameplay.Track.FireAndIce.FailAnimation.enabled);
+        var music = gameplay.Track.TrackMusicPlayer.BackgroundAudioSource;
+        Frames.RunFor(1);
+        int sounds = music.OneShots.Count;
+        Frames.RunFor(1);
+        Assert.False(music.isPlaying);
+        Assert.Equal(sounds, music.OneShots.Count);
     }
 
     [Theory]

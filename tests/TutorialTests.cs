@@ -98,7 +98,19 @@ public class TutorialTests
         Assert.Equal(1, Time.timeScale);
         Assert.False(tutorial.HoldGuide.anim.GetBool("show"));
         Assert.Equal(3, lesson.FireAndIce.Tile.Index);
+        // Letting go before the jump shows HOLD again; the next press makes it and the lesson completes.
+        Frames.RunFor(0.2f);
+        tutorial.FlipFireAndIceUp();
+        Assert.True(tutorial.Pausing);
+        Assert.True(tutorial.HoldGuide.anim.GetBool("show"));
+        tutorial.FlipFireAndIceDown();
         Assert.True(World.RunUntil(() => lesson.FireAndIce.Tile.Index == 4, 2));
+        tutorial.FlipFireAndIceUp();
+        Assert.True(World.RunUntil(() =>
+        {
+            TapOnTime(tutorial, ref tapped);
+            return tutorial.CongratulationView.gameObject.activeSelf;
+        }, 5));
     }
 
     [Fact]
