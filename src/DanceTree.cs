@@ -3,19 +3,21 @@ using UnityEngine;
 
 namespace DanceTree
 {
-    /// <summary>An int kept in PlayerPrefs under its key.</summary>
+    /// <summary>An int kept in PlayerPrefs under its key; a change is saved.</summary>
     public class IntPreference
     {
         private string Key;
+        private int DefaultValue;
 
-        public IntPreference(string key)
+        public IntPreference(string key, int defaultValue = 0)
         {
             Key = key;
+            DefaultValue = defaultValue;
         }
 
         public int value
         {
-            get { return PlayerPrefs.GetInt(Key, 0); }
+            get { return PlayerPrefs.GetInt(Key, DefaultValue); }
             set
             {
                 PlayerPrefs.SetInt(Key, value);
@@ -51,12 +53,8 @@ namespace DanceTree
         /// <summary>A song with a coin price starts Locked; a change is saved.</summary>
         public SongStatus status
         {
-            get { return (SongStatus)PlayerPrefs.GetInt(SongName + "Status", (int)(CoinPrice > 0 ? SongStatus.Locked : SongStatus.Available)); }
-            set
-            {
-                PlayerPrefs.SetInt(SongName + "Status", (int)value);
-                PlayerPrefs.Save();
-            }
+            get { return (SongStatus)StatusPreference.value; }
+            set { StatusPreference.value = (int)value; }
         }
 
         public SongRank EasyRank
@@ -71,6 +69,7 @@ namespace DanceTree
             set { HardRankPreference.value = (int)value; }
         }
 
+        private IntPreference StatusPreference { get { return new IntPreference(SongName + "Status", (int)(CoinPrice > 0 ? SongStatus.Locked : SongStatus.Available)); } }
         private IntPreference EasyRankPreference { get { return new IntPreference(SongName + "EasyRank"); } }
         private IntPreference HardRankPreference { get { return new IntPreference(SongName + "HardRank"); } }
         public IntPreference EasyScorePreference { get { return new IntPreference(SongName + "EasyScore"); } }

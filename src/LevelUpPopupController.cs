@@ -1,9 +1,10 @@
+using DanceTree;
 using UnityEngine;
 using UnityEngine.UI;
 
 public class LevelUpPopupController : MonoBehaviour
 {
-    private static string ShownLevelKey = "ShownLevel";
+    private static IntPreference ShownLevel = new IntPreference("ShownLevel", 1);
 
     public Text LevelText;
 
@@ -14,12 +15,11 @@ public class LevelUpPopupController : MonoBehaviour
     public static LevelUpPopupController ShowPopup(Transform parent)
     {
         int level = UserLevelList.Level(UserLevelList.EXP.value);
-        if (level <= PlayerPrefs.GetInt(ShownLevelKey, 1))
+        if (level <= ShownLevel.value)
         {
             return null;
         }
-        PlayerPrefs.SetInt(ShownLevelKey, level);
-        PlayerPrefs.Save();
+        ShownLevel.value = level;
         var popup = Popup.ShowPrefab<LevelUpPopupController>("Level Up Popup", parent);
         popup.LevelText.text = level.ToString();
         return popup;

@@ -1,4 +1,4 @@
-using UnityEngine;
+using DanceTree;
 
 public static class ModePref
 {
@@ -8,15 +8,11 @@ public static class ModePref
         Hard
     }
 
-    private static string ModeKey = "Mode";
+    private static IntPreference ModePreference = new IntPreference("Mode");
 
     public static Mode mode
     {
-        get { return (Mode)PlayerPrefs.GetInt(ModeKey, 0); }
-        set
-        {
-            PlayerPrefs.SetInt(ModeKey, (int)value);
-            PlayerPrefs.Save();
-        }
+        get { return (Mode)ModePreference.value; }
+        set { ModePreference.value = (int)value; }
     }
 }

@@ -1,18 +1,18 @@
+using DanceTree;
 using UnityEngine;
 
 public static class PlayLifePref
 {
-    private static string FullKeyKey = "FullKey";
     private static int NewPlayerKeys = 5;
+    private static IntPreference FullKeyPreference = new IntPreference("FullKey", NewPlayerKeys);
 
     public static int FullKey
     {
-        get { return PlayerPrefs.GetInt(FullKeyKey, NewPlayerKeys); }
+        get { return FullKeyPreference.value; }
     }
 
     public static void AddFullKey(int number)
     {
-        PlayerPrefs.SetInt(FullKeyKey, Mathf.Max(0, FullKey + number));
-        PlayerPrefs.Save();
+        FullKeyPreference.value = Mathf.Max(0, FullKey + number);
     }
 }
