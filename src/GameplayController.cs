@@ -99,7 +99,7 @@ public class GameplayController : MonoBehaviour
         {
             GameCompleteUI.Init();
         }
-        else if (playingInfo.Trial)
+        if (playingInfo.Trial)
         {
             GameOverUI.Init();
         }

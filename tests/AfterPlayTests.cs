@@ -109,8 +109,18 @@ public class AfterPlayTests
     {
         var song = World.PricedSong;
         Assert.Equal(DanceTree.Song.SongStatus.Locked, song.status);
-        GameplayController.GameplayCount = 1;
-        var gameplay = FailedPlay(stopAt: 4, song: song, trial: true);
+        var gameplay = World.Gameplay(song, trial: true);
+        World.Play(gameplay);
+        Assert.False(gameplay.TrialBuy.gameObject.activeSelf);
+        Assert.True(gameplay.GameOverUI.gameObject.activeSelf);
+        gameplay.GameOverUI.ScoreCount();
+        Frames.RunFor(1);
+        Assert.Equal(FuncScore.ScoreToString(1000000), gameplay.GameOverUI.ScoreText.text);
+        Assert.Equal("+10 EXP", gameplay.GameOverUI.EXPText.text);
+        Assert.Equal(0, UserLevelList.EXP.value);
+        Assert.Equal(0, song.EasyScorePreference.value);
+
+        gameplay = FailedPlay(stopAt: 4, song: song, trial: true);
         gameplay.SaveMe.No();
         Assert.False(gameplay.TrialBuy.gameObject.activeSelf);
         Assert.True(gameplay.GameOverUI.gameObject.activeSelf);
