@@ -102,9 +102,6 @@ public class GameplayController : MonoBehaviour
         if (playingInfo.Trial)
         {
             GameOverUI.Init();
-        }
-        if (playingInfo.Trial)
-        {
             TrialBuy.Show(completed);
         }
         else if (completed)
