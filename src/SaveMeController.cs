@@ -7,7 +7,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Continue offer: a 3-second unscaled countdown; if it finishes, No is called.
+/// Continue offer: a 3-second unscaled countdown; if it finishes, No is called. Continue or No
+/// ends the countdown.
 /// </summary>
 public class SaveMeController : MonoBehaviour
 {
@@ -64,6 +65,8 @@ public class SaveMeController : MonoBehaviour
 
     public void SaveMe()
     {
+        // The countdown ends here, so a continue flow that outlasts it is not answered with No.
+        Destroy(GetComponent<TweenAction>());
         // The resume step runs only after Bridge signals the continue flow has finished.
         UnityEngine.Events.UnityEvent onShowFinish = new UnityEngine.Events.UnityEvent();
         onShowFinish.AddListener(() =>
@@ -85,6 +88,7 @@ public class SaveMeController : MonoBehaviour
 
     public void No()
     {
+        Destroy(GetComponent<TweenAction>());
         CountLine.gameObject.SetActive(false);
         foreach (Transform trail in Trails)
         {

@@ -199,7 +199,7 @@ public class ShowAds : MonoBehaviour
 
     }
     /// <summary>
-    /// Builds a new InterstitialAd each call, replacing the previous object and its handlers.
+    /// Builds a new InterstitialAd each call, destroying the previous object and its handlers.
     /// </summary>
     public void RequestInterstitialAdmob()
     {
@@ -213,6 +213,10 @@ public class ShowAds : MonoBehaviour
         AdRequest request = new AdRequest.Builder()
             .AddMediationExtras(extras)
             .Build();
+        if (interstitial != null)
+        {
+            interstitial.Destroy();
+        }
         // Initialize an InterstitialAd.
         interstitial = new InterstitialAd(GlobalVariable.interadmob);
         // Called when an ad request has successfully loaded.

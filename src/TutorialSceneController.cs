@@ -279,7 +279,8 @@ public class TutorialSceneController : MonoBehaviour
     private void InitMissTap(TrackPlayController PlayController, Action OnMissed)
     {
         // Miss taps right before a jump are ignored; 3 and 4 blink red with longer fades, and 4 or
-        // more restarts the lesson, but only once the start countdown has finished.
+        // more restarts the lesson, but only once the start countdown has finished and no reset
+        // is pending (the overload view shows one).
         Color MissTapColor = FuncStr.parseColor("ee4c4c");
         PlayController.OnMissTap += (int MissTap) =>
         {
@@ -301,7 +302,7 @@ public class TutorialSceneController : MonoBehaviour
 
             if (MissTap >= 4)
             {
-                if (PlayController.FireAndIce.StartCountController.StartCountComplete)
+                if (PlayController.FireAndIce.StartCountController.StartCountComplete && !OverLoadView.gameObject.activeSelf)
                     OnMissed();
             }
         };
@@ -322,7 +323,8 @@ public class TutorialSceneController : MonoBehaviour
         }, 1f));
     }
     /// <summary>
-    /// Returns to whichever screen opened the tutorial; the guard makes repeat presses do nothing.
+    /// Returns to whichever screen opened the tutorial; the guard makes repeat presses do nothing,
+    /// and a hold guide's pause is lifted first so the delayed switches run.
     /// "Setting", "Select Song" and "Select Album" wait 0.4 s for the cover animation; any other
     /// value is loaded as a scene name at once; an empty value goes to song select with the first
     /// album.
@@ -331,6 +333,10 @@ public class TutorialSceneController : MonoBehaviour
     {
         if (ClosedScene) return;
         ClosedScene = true;
+        if (Pausing)
+        {
+            Resume();
+        }
         if (LastScreen != null && LastScreen.Length > 0)
         {
             if (LastScreen.Equals("Setting"))

@@ -44,6 +44,7 @@ namespace GoogleMobileAds.Api
             loaded = false;
             Shown++;
         }
+        public void Destroy() => loaded = false;
     }
 
     public class RewardBasedVideoAd

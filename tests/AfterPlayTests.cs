@@ -74,7 +74,11 @@ public class AfterPlayTests
         Assert.True(World.RunUntil(() => GameplayController.i != gameplay, 2));
 
         gameplay = FailedPlay();
+        // No pressed late in the countdown ends the play once.
+        Frames.RunFor(2.5f);
         gameplay.SaveMe.No();
+        Frames.RunFor(1);
+        Assert.Equal(20, UserLevelList.EXP.value);
         PlayLifePref.AddFullKey(-10);
         Assert.Equal(0, PlayLifePref.FullKey);
         gameplay.GameOverUI.Replay();
@@ -88,7 +92,13 @@ public class AfterPlayTests
     {
         var gameplay = FailedPlay(stopAt: 5);
         double score = gameplay.ScoreCount.Score;
+        // The ad outlasts the countdown: the offer still continues, not fails.
+        System.EventHandler<System.EventArgs> longAd = (sender, e) => Frames.RunFor(3.5f);
+        GoogleMobileAds.Api.RewardBasedVideoAd.Instance.OnAdOpening += longAd;
         gameplay.SaveMe.SaveMe();
+        GoogleMobileAds.Api.RewardBasedVideoAd.Instance.OnAdOpening -= longAd;
+        Assert.False(gameplay.GameOverUI.gameObject.activeSelf);
+        Assert.Equal(0, UserLevelList.EXP.value);
         Assert.True(World.RunUntil(() => GameplayController.i != gameplay, 2));
 
         gameplay = GameplayController.i;

@@ -122,11 +122,14 @@ public class TutorialTests
         TutorialSceneController.LastScreen = "Setting";
         var tutorial = Load();
         loads = 0;
+        // Pressed while the hold guide has paused the lesson.
+        tutorial.Pause();
         tutorial.BackButton();
         tutorial.BackButton();
         Assert.True(World.RunUntil(() => SceneManager.GetActiveScene().name == "Setting", 3));
         Frames.RunFor(1);
         Assert.Equal(1, loads);
+        Assert.Equal(1, Time.timeScale);
 
         TutorialSceneController.LastScreen = "Credits";
         tutorial = Load();
