@@ -92,11 +92,15 @@ public class AfterPlayTests
     {
         var gameplay = FailedPlay(stopAt: 5);
         double score = gameplay.ScoreCount.Score;
-        // The ad outlasts the countdown: the offer still continues, not fails.
+        // Continue pressed a second in, with an ad that outlasts the countdown: the offer still
+        // continues, not fails.
+        Frames.RunFor(1);
+        var ad = GoogleMobileAds.Api.RewardBasedVideoAd.Instance;
+        ad.LoadAd(new GoogleMobileAds.Api.AdRequest.Builder().Build(), GlobalVariable.rewardedvideo);
         System.EventHandler<System.EventArgs> longAd = (sender, e) => Frames.RunFor(3.5f);
-        GoogleMobileAds.Api.RewardBasedVideoAd.Instance.OnAdOpening += longAd;
+        ad.OnAdOpening += longAd;
         gameplay.SaveMe.SaveMe();
-        GoogleMobileAds.Api.RewardBasedVideoAd.Instance.OnAdOpening -= longAd;
+        ad.OnAdOpening -= longAd;
         Assert.False(gameplay.GameOverUI.gameObject.activeSelf);
         Assert.Equal(0, UserLevelList.EXP.value);
         Assert.True(World.RunUntil(() => GameplayController.i != gameplay, 2));
