@@ -189,9 +189,9 @@ public class FireAndIceController : MonoBehaviour
 
         float deltaAngle = TorqueSpeed * deltaTime;
         var Vector = RotateTransform.transform.position - Center.transform.position;
-        var Angle2 = Vector2.SignedAngle(new Vector2(1, 0), Vector);
+        var Angle = Vector2.SignedAngle(new Vector2(1, 0), Vector);
 
-        var newAngle = Angle2 + deltaAngle;
+        var newAngle = Angle + deltaAngle;
         // RotateAngle counts toward zero as the ball nears the next tile; Flip scores by how close
         // it is to zero, so it must advance by the same delta as the drawn angle or the timing
         // window drifts from what the player sees.
@@ -287,10 +287,10 @@ public class FireAndIceController : MonoBehaviour
             if (nextTile != null && FuncMath.isBeetween(RotateAngle, -nextTile.ContactAngleRange, nextTile.ContactAngleRange))
             {
                 // A next tile with a pre-subbeat always scores Perfect, whatever the timing.
-                bool IsPreSubbeat = nextTile.PreSubbeat > 0 || FuncMath.isBeetween(RotateAngle, -nextTile.ContactPerfectAngle, nextTile.ContactPerfectAngle);
+                bool IsPerfectBeat = nextTile.PreSubbeat > 0 || FuncMath.isBeetween(RotateAngle, -nextTile.ContactPerfectAngle, nextTile.ContactPerfectAngle);
                 bool IsGreatBeat = FuncMath.isBeetween(RotateAngle, -nextTile.ContactGreatAngle, nextTile.ContactGreatAngle);
 
-                if (IsPreSubbeat)
+                if (IsPerfectBeat)
                 {
                     nextTile.footprintArmorial = TileController.FootprintArmorial.Perfect;
                     TrackPlayController.i.AddScore(ScoreCountController.ScoreType.Perfect);
@@ -363,10 +363,10 @@ public class FireAndIceController : MonoBehaviour
             var nextTile = Tile.Index < Tile.Track.Tiles.Length - 1 ? Tile.Track.Tiles[Tile.Index + 1] : null;
             if (nextTile != null && FuncMath.isBeetween(RotateAngle, -nextTile.ContactAngleRange, nextTile.ContactAngleRange))
             {
-                bool IsPreSubbeat = nextTile.PreSubbeat > 0 || FuncMath.isBeetween(RotateAngle, -nextTile.ContactPerfectAngle, nextTile.ContactPerfectAngle);
+                bool IsPerfectBeat = nextTile.PreSubbeat > 0 || FuncMath.isBeetween(RotateAngle, -nextTile.ContactPerfectAngle, nextTile.ContactPerfectAngle);
                 bool IsGreatBeat = FuncMath.isBeetween(RotateAngle, -nextTile.ContactGreatAngle, nextTile.ContactGreatAngle);
 
-                if (IsPreSubbeat)
+                if (IsPerfectBeat)
                 {
                     nextTile.footprintArmorial = TileController.FootprintArmorial.Perfect;
                     TrackPlayController.i.AddScore(ScoreCountController.ScoreType.Perfect);
@@ -439,10 +439,10 @@ public class FireAndIceController : MonoBehaviour
 
             if (nextTile != null && FuncMath.isBeetween(RotateAngle, -nextTile.ContactAngleRange, nextTile.ContactAngleRange))
             {
-                bool IsPreSubbeat = nextTile.PreSubbeat > 0 || FuncMath.isBeetween(RotateAngle, -nextTile.ContactPerfectAngle, nextTile.ContactPerfectAngle);
+                bool IsPerfectBeat = nextTile.PreSubbeat > 0 || FuncMath.isBeetween(RotateAngle, -nextTile.ContactPerfectAngle, nextTile.ContactPerfectAngle);
                 bool IsGreatBeat = FuncMath.isBeetween(RotateAngle, -nextTile.ContactGreatAngle, nextTile.ContactGreatAngle);
 
-                if (IsPreSubbeat)
+                if (IsPerfectBeat)
                 {
                     isPerfectTap = true;
                     nextTile.footprintArmorial = TileController.FootprintArmorial.Perfect;
@@ -505,10 +505,10 @@ public class FireAndIceController : MonoBehaviour
             var nextTile = Tile.Index < Tile.Track.Tiles.Length - 1 ? Tile.Track.Tiles[Tile.Index + 1] : null;
             if (nextTile != null && FuncMath.isBeetween(RotateAngle, -nextTile.ContactAngleRange, nextTile.ContactAngleRange))
             {
-                bool IsPreSubbeat = nextTile.PreSubbeat > 0 || FuncMath.isBeetween(RotateAngle, -nextTile.ContactPerfectAngle, nextTile.ContactPerfectAngle);
+                bool IsPerfectBeat = nextTile.PreSubbeat > 0 || FuncMath.isBeetween(RotateAngle, -nextTile.ContactPerfectAngle, nextTile.ContactPerfectAngle);
                 bool IsGreatBeat = FuncMath.isBeetween(RotateAngle, -nextTile.ContactGreatAngle, nextTile.ContactGreatAngle);
 
-                if (IsPreSubbeat)
+                if (IsPerfectBeat)
                 {
                     isPerfectTap = true;
                     nextTile.footprintArmorial = TileController.FootprintArmorial.Perfect;
