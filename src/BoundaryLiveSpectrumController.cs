@@ -36,7 +36,7 @@ public class BoundaryLiveSpectrumController : MonoBehaviour
         {
             // Spreads tiles evenly over 0..1, then wraps past the end. A single tile divides by
             // zero here.
-            float TilePos = Normalized + (float)i / (float)(Tiles.Length - 1);
+            float TilePos = Normalized + (float)i / (Tiles.Length - 1);
             TilePos %= 1f;
             Tiles[i].transform.position = Vector3.Lerp(StartPos, EndPos, TilePos);
         }

@@ -26,8 +26,7 @@ public class ScoreLiveSpectrumController : MonoBehaviour
         
         for (var index = 0; index < Tiles.Length; index++)
         {
-            ScoreLiveSpectrumTileController scoreLiveSpectrumTileController = Tiles[index];
-            scoreLiveSpectrumTileController.SetSpectrum(spectrums[index]);
+            Tiles[index].SetSpectrum(spectrums[index]);
         }
     }
 }

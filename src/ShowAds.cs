@@ -84,7 +84,7 @@ public class ShowAds : MonoBehaviour
             return;
         }
         mInstance = this;
-        isremoveads = PlayerPrefs.GetInt("RemoveAds", 0) == 1 ? true : false;
+        isremoveads = PlayerPrefs.GetInt("RemoveAds", 0) == 1;
         DontDestroyOnLoad(gameObject);
         // Starting the cooldown at launch means no interstitial can appear until timerad seconds
         // after the app starts.
