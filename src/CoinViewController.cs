@@ -27,10 +27,9 @@ public class CoinViewController : MonoBehaviour
     {
         foreach (var view in Views)
         {
-            var coinView = view;
             view.StartCoroutine(FuncGO.delayCoroutineRealtime(() =>
             {
-                TweenAction.addTweenAction(coinView.gameObject, value => coinView.text.text = Mathf.RoundToInt(value).ToString(), new Vector2(long.Parse(coinView.text.text), CoinPref.getCoin()), duration).ignoreTimeScale(true);
+                TweenAction.addTweenAction(view.gameObject, value => view.text.text = Mathf.RoundToInt(value).ToString(), new Vector2(long.Parse(view.text.text), CoinPref.getCoin()), duration).ignoreTimeScale(true);
             }, delay));
         }
     }
